@@ -205,9 +205,9 @@ namespace ZENTENOR
                 string company_name1 = !rdr.IsDBNull(rdr.GetOrdinal("company_name")) ? rdr.GetString(rdr.GetOrdinal("company_name")) : String.Empty;
                 string email_address = !rdr.IsDBNull(rdr.GetOrdinal("email_address")) ? rdr.GetString(rdr.GetOrdinal("email_address")) : String.Empty;
                 string keyword = !rdr.IsDBNull(rdr.GetOrdinal("keyword")) ? rdr.GetString(rdr.GetOrdinal("keyword")) : String.Empty;
-                Status status = (Status)(!rdr.IsDBNull(rdr.GetOrdinal("status")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("status")) : (int)Status.NEW);
-                Stage stage = (Stage)(!rdr.IsDBNull(rdr.GetOrdinal("stage")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("stage")) : (int)Stage.NEW);
-                Classifier classifier = (Classifier)(!rdr.IsDBNull(rdr.GetOrdinal("classifier")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("classifier")) : (int)Classifier.B);
+                Status status = (Status)(!rdr.IsDBNull(rdr.GetOrdinal("status")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("status")) : (int)Status.New);
+                Stage stage = (Stage)(!rdr.IsDBNull(rdr.GetOrdinal("stage")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("stage")) : (int)Stage.Streaming);
+                Classifier classifier = (Classifier)(!rdr.IsDBNull(rdr.GetOrdinal("classifier")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("classifier")) : (int)Classifier.NaiveBayes);
                 int limit = !rdr.IsDBNull(rdr.GetOrdinal("limit")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("limit")) : 1000;
 
                 DBCustomer c = new DBCustomer(id, company_name1, email_address, keyword, status, stage, classifier, limit, this);
@@ -242,9 +242,9 @@ namespace ZENTENOR
                 string company_name = !rdr.IsDBNull(rdr.GetOrdinal("company_name")) ? rdr.GetString(rdr.GetOrdinal("company_name")) : String.Empty;
                 string email_address = !rdr.IsDBNull(rdr.GetOrdinal("email_address")) ? rdr.GetString(rdr.GetOrdinal("email_address")) : String.Empty;
                 string keyword = !rdr.IsDBNull(rdr.GetOrdinal("keyword")) ? rdr.GetString(rdr.GetOrdinal("keyword")) : String.Empty;
-                Status status = (Status)(!rdr.IsDBNull(rdr.GetOrdinal("status")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("status")) : (int)Status.NEW);
-                Stage stage = (Stage)(!rdr.IsDBNull(rdr.GetOrdinal("stage")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("stage")) : (int)Stage.NEW);
-                Classifier classifier = (Classifier)(!rdr.IsDBNull(rdr.GetOrdinal("classifier")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("classifier")) : (int)Classifier.B);
+                Status status = (Status)(!rdr.IsDBNull(rdr.GetOrdinal("status")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("status")) : (int)Status.New);
+                Stage stage = (Stage)(!rdr.IsDBNull(rdr.GetOrdinal("stage")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("stage")) : (int)Stage.Streaming);
+                Classifier classifier = (Classifier)(!rdr.IsDBNull(rdr.GetOrdinal("classifier")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("classifier")) : (int)Classifier.NaiveBayes);
                 int limit = !rdr.IsDBNull(rdr.GetOrdinal("limit")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("limit")) : 1000;
 
                 DBCustomer c = new DBCustomer(id, company_name, email_address, keyword, status, stage, classifier, limit, this);
@@ -278,9 +278,9 @@ namespace ZENTENOR
                 string company_name = !rdr.IsDBNull(rdr.GetOrdinal("company_name")) ? rdr.GetString(rdr.GetOrdinal("company_name")) : String.Empty;
                 string email_address = !rdr.IsDBNull(rdr.GetOrdinal("email_address")) ? rdr.GetString(rdr.GetOrdinal("email_address")) : String.Empty;
                 string keyword = !rdr.IsDBNull(rdr.GetOrdinal("keyword")) ? rdr.GetString(rdr.GetOrdinal("keyword")) : String.Empty;
-                Status status_tmp = (Status)(!rdr.IsDBNull(rdr.GetOrdinal("status")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("status")) : (int)Status.NEW);
-                Stage stage = (Stage)(!rdr.IsDBNull(rdr.GetOrdinal("stage")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("stage")) : (int)Stage.NEW);
-                Classifier classifier = (Classifier)(!rdr.IsDBNull(rdr.GetOrdinal("classifier")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("classifier")) : (int)Classifier.B);
+                Status status_tmp = (Status)(!rdr.IsDBNull(rdr.GetOrdinal("status")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("status")) : (int)Status.New);
+                Stage stage = (Stage)(!rdr.IsDBNull(rdr.GetOrdinal("stage")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("stage")) : (int)Stage.Streaming);
+                Classifier classifier = (Classifier)(!rdr.IsDBNull(rdr.GetOrdinal("classifier")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("classifier")) : (int)Classifier.NaiveBayes);
                 int limit = !rdr.IsDBNull(rdr.GetOrdinal("limit")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("limit")) : 1000;
 
                 DBCustomer c = new DBCustomer(id, company_name, email_address, keyword, status_tmp, stage, classifier, limit, this);
@@ -314,9 +314,9 @@ namespace ZENTENOR
                 string company_name = !rdr.IsDBNull(rdr.GetOrdinal("company_name")) ? rdr.GetString(rdr.GetOrdinal("company_name")) : String.Empty;
                 string email_address = !rdr.IsDBNull(rdr.GetOrdinal("email_address")) ? rdr.GetString(rdr.GetOrdinal("email_address")) : String.Empty;
                 string keyword = !rdr.IsDBNull(rdr.GetOrdinal("keyword")) ? rdr.GetString(rdr.GetOrdinal("keyword")) : String.Empty;
-                Status status = (Status)(!rdr.IsDBNull(rdr.GetOrdinal("status")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("status")) : (int)Status.NEW);
-                Stage stage = (Stage)(!rdr.IsDBNull(rdr.GetOrdinal("stage")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("stage")) : (int)Stage.NEW);
-                Classifier classifier = (Classifier)(!rdr.IsDBNull(rdr.GetOrdinal("classifier")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("classifier")) : (int)Classifier.B);
+                Status status = (Status)(!rdr.IsDBNull(rdr.GetOrdinal("status")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("status")) : (int)Status.New);
+                Stage stage = (Stage)(!rdr.IsDBNull(rdr.GetOrdinal("stage")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("stage")) : (int)Stage.Streaming);
+                Classifier classifier = (Classifier)(!rdr.IsDBNull(rdr.GetOrdinal("classifier")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("classifier")) : (int)Classifier.NaiveBayes);
                 int limit = !rdr.IsDBNull(rdr.GetOrdinal("limit")) ? (Int32)rdr.GetValue(rdr.GetOrdinal("limit")) : 1000;
 
                 c = new DBCustomer(id, company_name, email_address, keyword, status, stage, classifier, limit, this);

@@ -24,7 +24,7 @@ namespace ZENTENOR
 
         private long Register(string sCustomerName, string sEmail, string sKeyword, Classifier classifier, int limit)
         {
-            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).CodeBase);
+            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).Location);
             string configPath = string.Format("{0}\\settings.xml", programDirectory);
 
             ConfigReader conf = ConfigReader.Instance;
@@ -48,7 +48,7 @@ namespace ZENTENOR
         private string GetSentiment(long id)
         {
             string report = string.Empty;
-            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).CodeBase);
+            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).Location);
             string configPath = string.Format("{0}\\settings.xml", programDirectory);
 
             ConfigReader conf = ConfigReader.Instance;

@@ -21,7 +21,7 @@ namespace ZENTENOR
         [WebMethod]
         public long RegisterSentimentSearch(string sCustomerName, string sEmail, string sKeyword, int limit, Classifier classifier)
         {
-            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).CodeBase);
+            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).Location);
             string configPath = string.Format("{0}\\settings.xml", programDirectory);
 
             ConfigReader conf = ConfigReader.Instance;
@@ -45,7 +45,7 @@ namespace ZENTENOR
         {
             long tweetCount = 0;
 
-            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).CodeBase);
+            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).Location);
             string configPath = string.Format("{0}\\settings.xml", programDirectory);
 
             ConfigReader conf = ConfigReader.Instance;
@@ -68,8 +68,8 @@ namespace ZENTENOR
                 tweetCount = da.GetNumberOfStatusTweets(customer);
             }
 
-            customer.Stage = Stage.TWEET_GRABBING;
-            customer.Status = Status.COMPLETE;
+            customer.Stage = Stage.Streaming;
+            customer.Status = Status.Completed;
             customer.Save();
             return tweetCount;
         }
@@ -78,7 +78,7 @@ namespace ZENTENOR
         public string CreateSentimentAnalysisReport(long sCustomerId)
         {
             string report = string.Empty;
-            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).CodeBase);
+            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).Location);
             string configPath = string.Format("{0}\\settings.xml", programDirectory);
 
             ConfigReader conf = ConfigReader.Instance;
@@ -95,8 +95,8 @@ namespace ZENTENOR
             string templateFile = string.Format("{0}\\{1}", programDirectory, Constants.XSLT_REPORT);
             report = ts.Report(customer, templateFile);
 
-            customer.Stage = Stage.SENTIMENT_REPORT;
-            customer.Status = Status.PROCESSING;
+            customer.Stage = Stage.Evaluation;
+            customer.Status = Status.Processing;
             customer.Save();
             return report;
         }
@@ -105,7 +105,7 @@ namespace ZENTENOR
         public string DoPreProcessing(long sCustomerId)
         {
             string report = "<html><head>Tweets</head><body><table><th>Text</th><th>Processed</th>";
-            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).CodeBase);
+            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).Location);
             string configPath = string.Format("{0}\\settings.xml", programDirectory);
 
             ConfigReader conf = ConfigReader.Instance;
@@ -130,7 +130,7 @@ namespace ZENTENOR
             }
             report += "</table></body></html>";
 
-            customer.Stage = Stage.TWEET_PREPROCESSING;
+            customer.Stage = Stage.Tokenization;
             customer.Save();
             return report;
         }
@@ -139,7 +139,7 @@ namespace ZENTENOR
         public string DoSentimentAnalysis(long sCustomerId)
         {
             string report = "<html><head>Tweets</head><body><table><tr><th>Text</th><th>Processed</th><th>Rating</th></tr>";
-            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).CodeBase);
+            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).Location);
             string configPath = string.Format("{0}\\settings.xml", programDirectory);
 
             ConfigReader conf = ConfigReader.Instance;
@@ -155,7 +155,7 @@ namespace ZENTENOR
             NaiveBayesClassifier nbc = NaiveBayesClassifier.Instance;
             SVMClassifier svmc = SVMClassifier.Instance;
 
-            if (customer.Classifier == Classifier.Simple)
+            if (customer.Classifier == Classifier.SimpleClassifier)
             {
                 sc.Init(conf);
             }
@@ -163,7 +163,7 @@ namespace ZENTENOR
             {
                 nbc.Init(conf);
             }
-            else if (customer.Classifier == Classifier.SupportVectorMachine)
+            else if (customer.Classifier == Classifier.SVM)
             {
                 svmc.Init(conf);
             }
@@ -177,7 +177,7 @@ namespace ZENTENOR
                 DBStatusTweet tweet = da.GetStatusTweet(stId);
 
                 double rating = 0;
-                if (customer.Classifier == Classifier.Simple)
+                if (customer.Classifier == Classifier.SimpleClassifier)
                 {
                     rating = sc.Classify(tweet.TextProcessed);
                     tweet.Classification = rating;
@@ -187,7 +187,7 @@ namespace ZENTENOR
                     rating = nbc.Classify(tweet.TextProcessed);
                     tweet.Classification = rating;
                 }
-                else if (customer.Classifier == Classifier.SupportVectorMachine)
+                else if (customer.Classifier == Classifier.SVM)
                 {
                     rating = svmc.Classify(tweet.TextProcessed);
                     tweet.Classification = rating;
@@ -203,7 +203,7 @@ namespace ZENTENOR
             report += "</table></body></html>";
 
 
-            customer.Stage = Stage.SENTIMENT_ANALYSIS;
+            customer.Stage = Stage.Classification;
             customer.Save();
             return report;
         }
@@ -212,7 +212,7 @@ namespace ZENTENOR
         public string PreProcessTweet(string sTweet, string lang)
         {
             string sPreProcessedTweet = sTweet;
-            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).CodeBase);
+            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).Location);
             string configPath = string.Format("{0}\\settings.xml", programDirectory);
 
             ConfigReader conf = ConfigReader.Instance;
@@ -233,7 +233,7 @@ namespace ZENTENOR
         {
             double sentiment = 0.0;
 
-            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).CodeBase);
+            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).Location);
             string configPath = string.Format("{0}\\settings.xml", programDirectory);
 
             ConfigReader conf = ConfigReader.Instance;
@@ -242,7 +242,7 @@ namespace ZENTENOR
             DBAccess da = DBAccess.Instance;
             da.Init(conf.Database);
 
-            if (classifier == Classifier.Simple)
+            if (classifier == Classifier.SimpleClassifier)
             {
                 SimpleClassifier sc = SimpleClassifier.Instance;
                 sc.Init(conf);
@@ -256,7 +256,7 @@ namespace ZENTENOR
                 sentiment = nbc.Classify(sPreProcessedTweet);
 
             }
-            else if (classifier == Classifier.SupportVectorMachine)
+            else if (classifier == Classifier.SVM)
             {
                 SVMClassifier svmc = SVMClassifier.Instance;
                 svmc.Init(conf);
@@ -276,7 +276,7 @@ namespace ZENTENOR
         public string GetSentimentReport(long sCustomerId)
         {
             string report = string.Empty;
-            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).CodeBase);
+            string programDirectory = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisWS)).Location);
             string configPath = string.Format("{0}\\settings.xml", programDirectory);
 
             ConfigReader conf = ConfigReader.Instance;

@@ -1,17 +1,11 @@
 using System;
 using log4net;
 using System.Collections;
-using TweetGrabberConsole.Source;
 using TweetTokenizer;
 using System.IO;
 using System.Reflection;
-using TweetClassifier.Simple;
-using TweetClassifier.Simple.WordVectors;
-using TweetClassifier.NaiveBayes;
-using TweetClassifier.SVM;
-using TweetClassifier;
+using ZENTENOR.Classification;
 using System.Linq;
-using TweetReportingService;
 
 namespace ZENTENOR
 {
@@ -22,14 +16,14 @@ namespace ZENTENOR
         static void Main(string[] args)
         {
             // do not change location of the settings file
-            string settingsFile = String.Format("{0}\\settings.xml", Path.GetDirectoryName(Assembly.GetAssembly(typeof(Program)).CodeBase));
+            string settingsFile = String.Format("{0}\\settings.xml", Path.GetDirectoryName(Assembly.GetAssembly(typeof(Program)).Location));
             ConfigReader config = ConfigReader.Instance;
             config.Load(settingsFile);
 
             TweetGrabber grabber = TweetGrabber.Instance;
             grabber.Init(config);
 
-            TweetTokenizer.TweetTokenizer tokenizer = TweetTokenizer.TweetTokenizer.Instance;
+            TweetTokenizer tokenizer = TweetTokenizer.Instance;
             tokenizer.Init(config);
 
             Classification.SimpleClassifier sClassifier = Classification.SimpleClassifier.Instance;
@@ -41,14 +35,14 @@ namespace ZENTENOR
             SVMClassifier svmClassifier = SVMClassifier.Instance;
             svmClassifier.Init(config);
 
-            TweetReportingService.TweetReportingService tReportService = TweetReportingService.TweetReportingService.Instance;
+            TweetReportingService tReportService = TweetReportingService.Instance;
             tReportService.Init(config);
 
             DBAccess db = DBAccess.Instance;
             db.Init(config.Database);
 
             logger.Info("Checking database for new registrations...");
-            Hashtable customers = db.GetCustomers(Status.NEW, Status.START_OPEN);
+            Hashtable customers = db.GetCustomers(Status.New, Status.Processing);
             logger.Info(String.Format("{0} new or open customer registrations found.", customers.Count));
 
             // Grab and process tweets for all new customers.
@@ -57,14 +51,14 @@ namespace ZENTENOR
                 DBCustomer cust = customers[key] as DBCustomer;
 
                 // fix database status in case something unexpected happened!
-                cust.Stage = Stage.TWEETS_COLLECTING;
-                cust.Status = Status.START_OPEN;
+                cust.Stage = Stage.Streaming;
+                cust.Status = Status.Processing;
                 cust.Save();
 
                 long count = db.GetNumberOfStatusTweets(cust);
                 logger.Info(String.Format("Processing customer \"{0}\" ({1}) having already collected {2} of {3} tweets...", cust.CompanyName, cust.ID, count, cust.Limit));
 
-                if (cust.Stage == Stage.TWEETS_COLLECTING && cust.Status == Status.START_OPEN)
+                if (cust.Stage == Stage.Streaming && cust.Status == Status.Processing)
                 {
                     try
                     {
@@ -72,7 +66,7 @@ namespace ZENTENOR
                         grabber.GrabTweets(cust, cust.Limit, "en");
                         Console.WriteLine("Step 1: Press any key to stop grabbing tweets.");
                         Console.ReadLine();
-                        cust.Stage = Stage.TWEETS_PROCESSING;
+                        cust.Stage = Stage.Tokenization;
                         cust.Save();
                         logger.Info("Enough tweets grabbed. Processing will continue with tokenization applying a stemming algorithm.");
                     }
@@ -85,7 +79,7 @@ namespace ZENTENOR
                 long[] ids = db.GetStatusTweetIds(cust);
                 logger.Info(String.Format("{2} status tweets have been collected for customer customer \"{0}\" ({1})", cust.CompanyName, cust.ID, ids.Count()));
 
-                if (cust.Stage == Stage.TWEETS_PROCESSING && cust.Status == Status.START_OPEN)
+                if (cust.Stage == Stage.Tokenization && cust.Status == Status.Processing)
                 {
                     try
                     {
@@ -100,7 +94,7 @@ namespace ZENTENOR
 
                         Console.WriteLine("Step 2: Tokenization finished.");
                         Console.ReadLine();
-                        cust.Stage = Stage.TWEETS_CLASSIFYING;
+                        cust.Stage = Stage.Classification;
                         cust.Save();
                     }
                     catch (Exception e)
@@ -109,7 +103,7 @@ namespace ZENTENOR
                     }
                 }
 
-                if (cust.Stage == Stage.TWEETS_CLASSIFYING && cust.Status == Status.START_OPEN)
+                if (cust.Stage == Stage.Classification && cust.Status == Status.Processing)
                 {
                     try
                     {
@@ -118,9 +112,9 @@ namespace ZENTENOR
                             logger.Info("Classify tweet...");
                             DBStatusTweet t = db.GetStatusTweet(id);
 
-                            if (cust.Classifier == Classifier.SIMPLE)
+                            if (cust.Classifier == Classifier.SimpleClassifier)
                                 t.Classification = sClassifier.Classify(t.TextProcessed);
-                            else if (cust.Classifier == Classifier.NAIVE_BAYES)
+                            else if (cust.Classifier == Classifier.NaiveBayes)
                                 t.Classification = nbClassifier.Classify(t.TextProcessed);
                             else if (cust.Classifier == Classifier.SVM)
                                 t.Classification = svmClassifier.Classify(t.TextProcessed);
@@ -133,7 +127,7 @@ namespace ZENTENOR
 
                         Console.WriteLine("Step 3: Classification finished.");
                         Console.ReadLine();
-                        cust.Stage = Stage.REPORTING;
+                        cust.Stage = Stage.Evaluation;
                         cust.Save();
                     }
                     catch (Exception e)
@@ -142,16 +136,16 @@ namespace ZENTENOR
                     }
                 }
 
-                if (cust.Stage == Stage.REPORTING && cust.Status == Status.START_OPEN)
+                if (cust.Stage == Stage.Evaluation && cust.Status == Status.Processing)
                 {
                     try
                     {
                         logger.Info("Creating HTML report...");
-                        string xsltfile = String.Format("{0}\\{1}", Path.GetDirectoryName(Assembly.GetAssembly(typeof(Program)).CodeBase), Constants.XSLT_REPORT);
+                        string xsltfile = String.Format("{0}\\{1}", Path.GetDirectoryName(Assembly.GetAssembly(typeof(Program)).Location), Constants.XSLT_REPORT);
                         string html = tReportService.Report(cust, xsltfile);
                         Console.WriteLine("Step 4: Report generation finished.");
                         Console.ReadLine();
-                        cust.Status = Status.FINISHED;
+                        cust.Status = Status.Completed;
                         cust.Save();
                         logger.Info("Report successfully saved in database.");
                     }

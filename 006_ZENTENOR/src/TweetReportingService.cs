@@ -3,10 +3,6 @@ using System.IO;
 using System.Reflection;
 using System.Xml.Xsl;
 
-
-using Ext.Net.Utilities.Database;
-using Ext.Net.Utilities.TweetReportingService.Config;
-
 namespace ZENTENOR
 {
     /// <summary>

@@ -75,7 +75,7 @@ namespace ZENTENOR
                 logger.Info("--------------------------------------");
 
                 // retrieve service configuration
-                String configFile = String.Format("{0}\\settings.xml", Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisService)).CodeBase));
+                String configFile = String.Format("{0}\\settings.xml", Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisService)).Location));
 
                 m_Cfg = ConfigReader.Instance;
                 m_Cfg.Load(configFile);
@@ -152,7 +152,7 @@ namespace ZENTENOR
         private void DoSentimentAnalysis()
         {
             logger.Info("Checking database for new registrations...");
-            Hashtable al = this.m_DBA.GetCustomers(Status.Registered, Status.Open);
+            Hashtable al = this.m_DBA.GetCustomers(Status.New, Status.Processing);
             logger.Info(String.Format("{0} new or open customer registrations found.", al.Count));
 
             long customerID;
@@ -166,8 +166,8 @@ namespace ZENTENOR
                 customerID = key;
                 aCustomer = al[customerID] as DBCustomer;
 
-                aCustomer.Stage = Stage.Searching;
-                aCustomer.Status = Status.Open;
+                aCustomer.Stage = Stage.Streaming;
+                aCustomer.Status = Status.Processing;
                 aCustomer.Save();
 
                 currentNum = this.m_DBA.GetNumberOfStatusTweets(aCustomer);
@@ -176,8 +176,8 @@ namespace ZENTENOR
                         "Processing customer \"{0}\" ({1}) having already collected {2} of {3} tweets...",
                         aCustomer.CompanyName, aCustomer.ID, currentNum, aCustomer.Limit));
 
-                if (aCustomer.Stage == Stage.Searching &&
-                    aCustomer.Status == Status.Open)
+                if (aCustomer.Stage == Stage.Streaming &&
+                    aCustomer.Status == Status.Processing)
                     try
                     {
                         // grabbing new tweets if necessary
@@ -197,7 +197,7 @@ namespace ZENTENOR
                                 aCustomer.CompanyName, aCustomer.ID, currentNum, aCustomer.Limit));
                     }
 
-                    aCustomer.Stage = Stage.PreProcessing;
+                    aCustomer.Stage = Stage.Tokenization;
                     aCustomer.Save();
 
                     logger.Info("Enough tweets grabbed. Processing will continue with tokenization applying a stemming algorithm.");
@@ -213,8 +213,8 @@ namespace ZENTENOR
                 logger.Info(String.Format("{2} status tweets have been collected for customer customer \"{0}\" ({1})",
                     aCustomer.CompanyName, aCustomer.ID, res.Count()));
 
-                if (aCustomer.Stage == Stage.PreProcessing &&
-                    aCustomer.Status == Status.Open)
+                if (aCustomer.Stage == Stage.Tokenization &&
+                    aCustomer.Status == Status.Processing)
                     try
                     {
                         foreach (long id in res)
@@ -242,7 +242,7 @@ namespace ZENTENOR
                     }
 
                 if (aCustomer.Stage == Stage.Classification &&
-                    aCustomer.Status == Status.Open)
+                    aCustomer.Status == Status.Processing)
                     try
                     {
                         foreach (long id in res)
@@ -250,7 +250,7 @@ namespace ZENTENOR
                             logger.Info("Classify tweet...");
                             DBStatusTweet aTweet = this.m_DBA.GetStatusTweet(id);
 
-                            if (aCustomer.Classifier == Classifier.Simple)
+                            if (aCustomer.Classifier == Classifier.SimpleClassifier)
                                 // classify against pre-defined most common terms
                                 aTweet.Classification = this.m_SimpleClassifier.Classify(aTweet.TextProcessed);
                             else if (aCustomer.Classifier == Classifier.NaiveBayes)
@@ -269,7 +269,7 @@ namespace ZENTENOR
                                     aTweet.TextProcessed, aTweet.Classification));
                         }
 
-                        aCustomer.Stage = Stage.Reporting;
+                        aCustomer.Stage = Stage.Evaluation;
                         aCustomer.Save();
                     }
                     catch (Exception ex)
@@ -279,12 +279,12 @@ namespace ZENTENOR
                             ex.Message, ex.StackTrace));
                     }
 
-                if (aCustomer.Stage == Stage.Reporting &&
-                    aCustomer.Status == Status.Open)
+                if (aCustomer.Stage == Stage.Evaluation &&
+                    aCustomer.Status == Status.Processing)
                     try
                     {
                         logger.Info("Creating HTML report...");
-                        String xsltFile = String.Format("{0}\\{1}", Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisService)).CodeBase), Constants.XSLT_REPORT);
+                        String xsltFile = String.Format("{0}\\{1}", Path.GetDirectoryName(Assembly.GetAssembly(typeof(SentimentAnalysisService)).Location), Constants.XSLT_REPORT);
                         String html = this.m_Reporter.Report(aCustomer, xsltFile);
                         aCustomer.Status = Status.Completed;
                         aCustomer.Save();

@@ -342,7 +342,7 @@ namespace ZENTENOR
     {
       string outTweet = string.Empty;
       IStemmer stemmer = null;
-      IPorter2Stemmer porter2Stemmer = null;
+      IStemmer2 porter2Stemmer = null;
 
       string[] words = GetWords(tweet);
 
