@@ -112,6 +112,7 @@ namespace ZENTENOR
             {
                 String message = String.Format("{0}\nStacktrace: {1}", ex.Message, ex.StackTrace);
                 this.LogError(message);
+                throw;
             }
         }
 
@@ -179,6 +180,7 @@ namespace ZENTENOR
             {
                 String message = String.Format("{0}\nStacktrace: {1}", ex.Message, ex.StackTrace);
                 this.LogError(message);
+                throw;
             }
         }
 

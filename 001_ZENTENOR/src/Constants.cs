@@ -22,6 +22,9 @@ namespace ZENTENOR
 
         public static String FOO = "new";
 
+        // Tweet grabbing: milliseconds without a new tweet after which waiting for more stops
+        public static int GRAB_IDLE_TIMEOUT = 30000;
+
         // Twitter XML Configuration
         public static String XML_TWITTER_ACCESSTOKEN = "accesstoken";
         public static String XML_TWITTER_ACCESSTOKENSECRET = "accesstokensecret";

@@ -624,7 +624,10 @@ namespace ZENTENOR
             if (m_LoadedFromDB)
                 m_DBAccess.Update(this);
             else
+            {
                 m_DBAccess.Insert(this);
+                m_LoadedFromDB = true;
+            }
         }
 
         public void Delete()

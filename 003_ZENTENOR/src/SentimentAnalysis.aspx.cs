@@ -74,8 +74,12 @@ namespace ZENTENOR
 
         protected void tbReport_Click(object sender, EventArgs e)
         {
-            String report = GetSentiment(Int64.Parse(tbCompanyId.Text));
-            Response.Write(report);
+            long id;
+            if (Int64.TryParse(tbCompanyId.Text, out id))
+            {
+                String report = GetSentiment(id);
+                Response.Write(report);
+            }
         }
     }
 }

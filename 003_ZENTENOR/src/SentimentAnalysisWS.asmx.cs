@@ -62,10 +62,14 @@ namespace ZENTENOR
             DBCustomer customer = da.GetCustomer(sCustomerId);
             tg.GrabTweets(customer, customer.Limit, "en");
 
-            while (tweetCount < customer.Limit)
+            // wait for the tweets, until none has come for a while
+            int idle = 0;
+            while (tweetCount < customer.Limit && idle < Constants.GRAB_IDLE_TIMEOUT)
             {
                 System.Threading.Thread.Sleep(100);
-                tweetCount = da.GetNumberOfStatusTweets(customer);
+                long count = da.GetNumberOfStatusTweets(customer);
+                idle = count > tweetCount ? 0 : idle + 100;
+                tweetCount = count;
             }
 
             customer.Stage = Stage.Streaming;

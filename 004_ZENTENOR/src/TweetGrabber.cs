@@ -118,6 +118,7 @@ namespace ZENTENOR
             catch (Exception ex)
             {
                 logger.Error(ex.Message);
+                throw;
             }
         }
 

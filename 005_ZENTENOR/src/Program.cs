@@ -51,7 +51,8 @@ namespace ZENTENOR
                 DBCustomer cust = customers[key] as DBCustomer;
 
                 // fix database status in case something unexpected happened!
-                cust.Stage = Stage.Streaming;
+                if (cust.Status == Status.New)
+                    cust.Stage = Stage.Streaming;
                 cust.Status = Status.Processing;
                 cust.Save();
 

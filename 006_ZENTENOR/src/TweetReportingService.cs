@@ -68,6 +68,9 @@ namespace ZENTENOR
             m_DBA.SaveReport(c, pdf_bytes);
             #endregion
 
+            File.Delete(xslt_data);
+            File.Delete(xslt_result);
+
             return xslt_html;
         }
 

@@ -2,7 +2,8 @@
 // reached here. A streaming query reads its where clause (Type, Track) and streams, on a background
 // thread, the statuses of a local file (one Twitter v1.1 JSON status a line) whose text holds the
 // track keyword. The file is named by the appSettings key TwitterStreamFile of the running program
-// (.config or Web.config), relative to the folder of that config file.
+// (.config or Web.config), relative to the folder of that config file. A file that can't be opened
+// makes the query throw, as a failed connection does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -73,7 +74,7 @@ namespace LinqToTwitter
         private readonly Expression m_Expression;
         private string m_Track = string.Empty;
         private Action<StreamContent> m_Callback = null;
-        private string m_File = null;
+        private StreamReader m_Reader = null;
 
         internal StreamingQuery(Expression expression)
         {
@@ -93,11 +94,12 @@ namespace LinqToTwitter
 
         public object Execute(Expression expression) { return Execute<Streaming>(expression); }
 
-        /// <summary>Starts the stream on a background thread and returns at once.</summary>
+        /// <summary>Connects, which throws where the file can't be opened, then streams on a background thread and returns at once.</summary>
         public TResult Execute<TResult>(Expression expression)
         {
             Read(expression);
-            m_File = ConfigurationManager.AppSettings["TwitterStreamFile"];
+            string file = Path.Combine(Path.GetDirectoryName(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile), ConfigurationManager.AppSettings["TwitterStreamFile"]);
+            m_Reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
             Thread thread = new Thread(Stream);
             thread.IsBackground = true;
             thread.Start();
@@ -143,8 +145,7 @@ namespace LinqToTwitter
             StreamContent content = new StreamContent();
             try
             {
-                string file = Path.Combine(Path.GetDirectoryName(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile), m_File);
-                using (StreamReader reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                using (StreamReader reader = m_Reader)
                 {
                     while (!content.Closed)
                     {

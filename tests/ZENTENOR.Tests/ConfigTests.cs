@@ -14,6 +14,8 @@ namespace ZENTENOR.Tests
             cfg.Load(file);
             cfg.Database.DBName = "other.db";
             cfg.Twitter.ConsumerKey = "key";
+            cfg.Twitter.AccessToken = "a&b";
+            cfg.Database.Password = "p&ss<w>rd";
             cfg.Save();
 
             cfg.Database = new Configuration.Database();
@@ -22,6 +24,8 @@ namespace ZENTENOR.Tests
             Assert.Equal("other.db", cfg.Database.DBName);
             Assert.Equal("localhost", cfg.Database.DBServer);
             Assert.Equal("key", cfg.Twitter.ConsumerKey);
+            Assert.Equal("a&b", cfg.Twitter.AccessToken);
+            Assert.Equal("p&ss<w>rd", cfg.Database.Password);
             Assert.Contains("Database=other.db;", cfg.Database.ConnectionString);
         }
 

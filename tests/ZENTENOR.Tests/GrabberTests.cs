@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Xunit;
@@ -32,6 +33,24 @@ namespace ZENTENOR.Tests
             Assert.Equal("Great battery life on this PHONE!!! @techguy", tweet.Text);
             Assert.Equal("emma", tweet.UserScreenName);
             Assert.Equal("en", tweet.Language);
+        }
+
+        [Fact]
+        public void GrabTweetsFailsWhenTheStreamCannotBeOpened()
+        {
+            DBCustomer c = TestDatabase.Register("phone", Classifier.NaiveBayes);
+            TweetGrabber grabber = TweetGrabber.Instance;
+            grabber.Init(ConfigReader.Instance);
+            string file = Path.Combine(TestDatabase.BinDir, "statuses.jsonl");
+            File.Move(file, file + ".away");
+            try
+            {
+                Assert.Throws<FileNotFoundException>(() => grabber.GrabTweets(c, c.Limit, "en"));
+            }
+            finally
+            {
+                File.Move(file + ".away", file);
+            }
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Diagnostics;
 using System.Reflection;
+using System.Threading;
 using Xunit;
 
 namespace ZENTENOR.Tests
@@ -24,13 +26,18 @@ namespace ZENTENOR.Tests
             }
         }
 
-        private void AssertCompleted(DBCustomer c, string firstTweet)
+        private void AssertCompleted(DBCustomer c, string firstTweet, int tweets = 3)
         {
             DBCustomer read = m_DBA.GetCustomer(c.ID);
             Assert.Equal(Status.Completed, read.Status);
             Assert.Equal(Stage.Evaluation, read.Stage);
-            Assert.Equal(3, m_DBA.GetNumberOfStatusTweets(c));
+            Assert.Equal(tweets, m_DBA.GetNumberOfStatusTweets(c));
             Assert.Contains(firstTweet, m_DBA.GetReport(c));
+        }
+
+        private static void Invoke(SentimentAnalysisService service, string method, params object[] args)
+        {
+            typeof(SentimentAnalysisService).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, args);
         }
 
         [Fact]
@@ -38,13 +45,34 @@ namespace ZENTENOR.Tests
         {
             DBCustomer coffee = TestDatabase.Register("coffee", Classifier.SimpleClassifier);
             DBCustomer movie = TestDatabase.Register("movie", Classifier.SVM);
+            movie.Limit = 5; // one more than the stream has: the service goes on when it runs dry
+            movie.Save();
             SentimentAnalysisService service = new SentimentAnalysisService();
-            foreach (string step in new[] { "Init", "DoSentimentAnalysis" })
-                typeof(SentimentAnalysisService).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, null);
+            Invoke(service, "Init");
+            Thread tick = new Thread(() => Invoke(service, "DoWork", (object)null)) { IsBackground = true };
+            tick.Start();
+            while (m_DBA.GetCustomers(Status.New).Count == 2) Thread.Sleep(10);
+
+            // the next tick comes while the first still works, and is skipped
+            Stopwatch watch = Stopwatch.StartNew();
+            Invoke(service, "DoWork", (object)null);
+            Assert.True(watch.ElapsedMilliseconds < 1000);
+            Assert.True(tick.Join(30000));
 
             AssertCompleted(coffee, "<td>Best coffee in town, really happy with it</td>");
-            AssertCompleted(movie, "<td>What a fantastic movie, I enjoyed every minute</td>");
+            AssertCompleted(movie, "<td>What a fantastic movie, I enjoyed every minute</td>", 4);
             Assert.Equal(1.0, m_DBA.GetStatusTweet(400000000000000011L).Classification);
+        }
+
+        [Fact]
+        public void ServiceWithoutItsDatabaseFailsToStartAndOutlivesATick()
+        {
+            SentimentAnalysisService service = new SentimentAnalysisService();
+            Invoke(service, "Init");
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zentenor-" + Guid.NewGuid())).FullName;
+
+            Invoke(service, "DoWork", (object)null);
+            Assert.Throws<TargetInvocationException>(() => Invoke(new SentimentAnalysisService(), "OnStart", (object)new string[0]));
         }
 
         [Fact]

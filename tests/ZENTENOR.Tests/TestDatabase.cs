@@ -22,6 +22,7 @@ namespace ZENTENOR.Tests
             foreach (string script in new[] { "schema.sql", "TwitterDataset.sql" })
                 SqlServer.StandIn.SqlCmd.Main(new[] { "-d", "zentenor.db", "-i", Path.Combine(BinDir, "sql", script) });
 
+            Constants.GRAB_IDLE_TIMEOUT = 2000;
             ConfigReader.Instance.Load(Path.Combine(BinDir, "settings.xml"));
             DBAccess.Instance.Init(ConfigReader.Instance.Database);
             return DBAccess.Instance;

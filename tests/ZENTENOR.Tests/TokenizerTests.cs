@@ -15,8 +15,15 @@ namespace ZENTENOR.Tests
         [Fact]
         public void EnglishTweetIsMarkedCleanedAndStemmed()
         {
-            Assert.Equal("ALL_CAPS love ALL_CAPS phonePUNCT SMILE USER ", m_Tokenizer.DoPreProcessing("I LOVE this phone!!! :) @bob http://t.co/x1", "en"));
+            Assert.Equal("love ALL_CAPS phonePUNCT SMILE USER ", m_Tokenizer.DoPreProcessing("I LOVE this phone!!! :) @bob http://t.co/x1", "en"));
             Assert.Equal("Run dog ", m_Tokenizer.DoPreProcessing("Running dogs", "xx"));
+        }
+
+        [Fact]
+        public void EmoticonsAreWholeWordsInAnyCase()
+        {
+            Assert.Equal("funni SMILE SMILE ", m_Tokenizer.DoPreProcessing("so funny XD :D", "en"));
+            Assert.Equal("Bravo great video ", m_Tokenizer.DoPreProcessing("Bravo: great video:)", "en"));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Configuration;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Web;
 using Xunit;
 
@@ -47,12 +48,22 @@ namespace ZENTENOR.Tests
         }
 
         [Fact]
+        public void GrabTweetsReturnsWhenTheStreamRunsDry()
+        {
+            long id = m_Service.RegisterSentimentSearch("ACME", "info@acme.test", "movie", 5, Classifier.NaiveBayes);
+            Task<long> grab = Task.Run(() => m_Service.GrabTweets(id));
+
+            Assert.True(grab.Wait(20000));
+            Assert.Equal(4, grab.Result);
+        }
+
+        [Fact]
         public void PreProcessTweetAndClassifyTweet()
         {
             string positive = m_Service.PreProcessTweet("I love this great day, so happy", "en");
             string negative = m_Service.PreProcessTweet("I hate this terrible day, so sad", "en");
 
-            Assert.Equal("ALL_CAPS love great day happi ", positive);
+            Assert.Equal("love great day happi ", positive);
             foreach (Classifier classifier in new[] { Classifier.SimpleClassifier, Classifier.NaiveBayes, Classifier.SVM })
             {
                 Assert.True(m_Service.ClassifyTweet(positive, classifier) >= 0.5);

@@ -101,10 +101,10 @@ namespace ZENTENOR.Configuration
         {
             string retVal = string.Empty;
             retVal += string.Format("<{0}>\n", Constants.XML_CONFIGURATION_DATABASE);
-            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_DATABASE_DBSERVER, m_Server);
-            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_DATABASE_DBNAME, m_Database);
-            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_DATABASE_USERNAME, m_Username);
-            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_DATABASE_PASSWORD, m_Password);
+            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_DATABASE_DBSERVER, System.Security.SecurityElement.Escape(m_Server));
+            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_DATABASE_DBNAME, System.Security.SecurityElement.Escape(m_Database));
+            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_DATABASE_USERNAME, System.Security.SecurityElement.Escape(m_Username));
+            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_DATABASE_PASSWORD, System.Security.SecurityElement.Escape(m_Password));
             retVal += string.Format("</{0}>\n", Constants.XML_CONFIGURATION_DATABASE);
             return retVal;
         }

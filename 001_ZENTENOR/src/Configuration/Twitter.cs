@@ -34,12 +34,12 @@ namespace ZENTENOR.Configuration
             string retVal = string.Empty;
 
             retVal += string.Format("<{0}>\n", Constants.XML_CONFIGURATION_TWITTER);
-            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_ACCESSTOKEN, m_AccessToken);
-            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_ACCESSTOKENSECRET, m_AccessTokenSecret);
-            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_CONSUMERKEY, m_ConsumerKey);
-            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_CONSUMERSECRET, m_ConsumerSecret);
-            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_ACCOUNTNAME, m_AccountName);
-            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_PASSWORD, m_Password);
+            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_ACCESSTOKEN, System.Security.SecurityElement.Escape(m_AccessToken));
+            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_ACCESSTOKENSECRET, System.Security.SecurityElement.Escape(m_AccessTokenSecret));
+            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_CONSUMERKEY, System.Security.SecurityElement.Escape(m_ConsumerKey));
+            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_CONSUMERSECRET, System.Security.SecurityElement.Escape(m_ConsumerSecret));
+            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_ACCOUNTNAME, System.Security.SecurityElement.Escape(m_AccountName));
+            retVal += string.Format("<{0}>{1}</{0}>\n", Constants.XML_TWITTER_PASSWORD, System.Security.SecurityElement.Escape(m_Password));
             retVal += string.Format("</{0}>\n", Constants.XML_CONFIGURATION_TWITTER);
 
             return retVal;

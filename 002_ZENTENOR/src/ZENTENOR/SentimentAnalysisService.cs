@@ -27,6 +27,7 @@ namespace ZENTENOR
 
         private EventLog m_EventLog = new EventLog();
         private Timer m_Timer = null;
+        private readonly object m_Running = new object();
 
         public SentimentAnalysisService()
         {
@@ -46,7 +47,7 @@ namespace ZENTENOR
 
         private void InitializeComponent()
         {
-            this.ServiceName = "Service1";
+            this.ServiceName = "SentimentAnalysis";
         }
 
         protected override void OnStart(string[] args)
@@ -64,6 +65,7 @@ namespace ZENTENOR
             catch (Exception ex)
             {
                 this.LogError(String.Format("Error starting sentiment analysis service!\nError: {0}\nStacktrace:{1}", ex.Message, ex.StackTrace));
+                throw;
             }
         }
 
@@ -119,13 +121,29 @@ namespace ZENTENOR
             catch (Exception ex)
             {
                 this.LogError(String.Format("Error initializing components!\nError: {0}\nStacktrace:{1}", ex.Message, ex.StackTrace));
+                throw;
             }
         }
 
         private void DoWork(Object state)
         {
-            //grab new tweets - tokenize - stem - store
-            this.DoSentimentAnalysis();
+            // a tick that comes while the previous run still works is skipped
+            if (!Monitor.TryEnter(m_Running))
+                return;
+
+            try
+            {
+                //grab new tweets - tokenize - stem - store
+                this.DoSentimentAnalysis();
+            }
+            catch (Exception ex)
+            {
+                this.LogError(String.Format("Error while running sentiment analysis!\nError: {0}\nStacktrace:{1}", ex.Message, ex.StackTrace));
+            }
+            finally
+            {
+                Monitor.Exit(m_Running);
+            }
         }
 
         protected override void OnStop()
@@ -166,7 +184,8 @@ namespace ZENTENOR
                 customerID = key;
                 aCustomer = al[customerID] as DBCustomer;
 
-                aCustomer.Stage = Stage.Streaming;
+                if (aCustomer.Status == Status.New)
+                    aCustomer.Stage = Stage.Streaming;
                 aCustomer.Status = Status.Processing;
                 aCustomer.Save();
 
@@ -185,12 +204,15 @@ namespace ZENTENOR
                             "Grabbing new tweets for customer customer \"{0}\" ({1})", aCustomer.CompanyName, aCustomer.ID));
                     m_Grabber.GrabTweets(aCustomer, aCustomer.Limit, "en");
 
-                    while (currentNum < aCustomer.Limit)
+                    int idle = 0;
+                    while (currentNum < aCustomer.Limit && idle < Constants.GRAB_IDLE_TIMEOUT)
                     {
-                        // wait for TwitterAPI gathering more tweets
+                        // wait for TwitterAPI gathering more tweets, until none has come for a while
                         Thread.Sleep(100);
 
-                        currentNum = this.m_DBA.GetNumberOfStatusTweets(aCustomer);
+                        long num = this.m_DBA.GetNumberOfStatusTweets(aCustomer);
+                        idle = num > currentNum ? 0 : idle + 100;
+                        currentNum = num;
                         logger.Info(
                             String.Format(
                                 "Already collected {2} of {3} tweets for customer \"{0}\" ({1})...",

@@ -237,7 +237,8 @@ namespace ZENTENOR
 
       foreach (KeyValuePair<string, string> entry in emoticons)
       {
-        tweet = tweet.Replace(entry.Key, entry.Value.ToString());
+        // whole words only, so that no word is cut into
+        tweet = Regex.Replace(tweet, @"(?<=^|\s)" + Regex.Escape(entry.Key) + @"(?=\s|$)", entry.Value.ToString());
       }
       return tweet;
     }
@@ -292,7 +293,7 @@ namespace ZENTENOR
       string[] words = tweet.Split(' ');
       for (int i = 0; i < words.Length; i++)
       {
-        if (isAllUpper(words[i]))
+        if (isAllUpper(words[i]) && !emoticons.ContainsKey(words[i]))
         {
           string curWord = words[i].ToLower();
           words[i] = curWord + " ALL_CAPS";
@@ -327,7 +328,7 @@ namespace ZENTENOR
     public static string ReplaceUsername(string tweet)
     {
       //replace @USER references with 'USER'
-      tweet = System.Text.RegularExpressions.Regex.Replace(tweet, @"(@)((?:[A-Za-z0-9-_]*))", "USER");
+      tweet = System.Text.RegularExpressions.Regex.Replace(tweet, @"(?<!\w)(@)((?:[A-Za-z0-9-_]+))", "USER");
 
       return tweet;
     }
@@ -371,10 +372,12 @@ namespace ZENTENOR
             outTweet += string.Format("{0} ", stemmer.Stem(words[i]));
             break;
           case "cz":
+          case "cs":
             stemmer = new CzechStemmer();
             outTweet += string.Format("{0} ", stemmer.Stem(words[i]));
             break;
           case "dk":
+          case "da":
             stemmer = new DanishStemmer();
             outTweet += string.Format("{0} ", stemmer.Stem(words[i]));
             break;
@@ -441,18 +444,19 @@ namespace ZENTENOR
     /// Check whether input string is completely uppercase
     /// </summary>
     /// <param name="input">input string</param>
-    /// <returns>true if input string is upper case, else false</returns>
+    /// <returns>true if input string is upper case with more than one letter, else false</returns>
     private bool isAllUpper(string input)
     {
-      bool hasLetter = false;
+      int letters = 0;
       for (int i = 0; i < input.Length; i++)
       {
         if (Char.IsLetter(input[i]) && !Char.IsUpper(input[i]))
           return false;
         if (Char.IsLetter(input[i]))
-          hasLetter = true;
+          letters++;
       }
-      return hasLetter;
+      // a single capital, such as "I" or "A", is no shouting
+      return letters > 1;
     }
 
     /// <summary>

@@ -61,6 +61,7 @@ namespace ZENTENOR.Classification
       catch (Exception ex)
       {
         this.LogError(String.Format("{0}\nStacktrace: {1}", ex.Message, ex.StackTrace));
+        throw;
       }
     }
 
