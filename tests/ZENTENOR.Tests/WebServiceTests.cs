@@ -48,13 +48,13 @@ namespace ZENTENOR.Tests
         }
 
         [Fact]
-        public void GrabTweetsReturnsWhenTheStreamRunsDry()
+        public async Task GrabTweetsReturnsWhenTheStreamRunsDry()
         {
             long id = m_Service.RegisterSentimentSearch("ACME", "info@acme.test", "movie", 5, Classifier.NaiveBayes);
             Task<long> grab = Task.Run(() => m_Service.GrabTweets(id));
 
-            Assert.True(grab.Wait(20000));
-            Assert.Equal(4, grab.Result);
+            Assert.Same(grab, await Task.WhenAny(grab, Task.Delay(20000)));
+            Assert.Equal(4, await grab);
         }
 
         [Fact]
