@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Iveonik.Stemmers;
 using log4net;
@@ -118,6 +119,9 @@ namespace ZENTENOR
                              "these", "they","this","though","very",
                              "was","will","with"};
 
+    // The emoticons above as whole words only, so that no word is cut into
+    private Regex m_EmoticonWords = null;
+
     private static readonly ILog logger =
           LogManager.GetLogger(typeof(TweetTokenizer));
 
@@ -131,6 +135,8 @@ namespace ZENTENOR
       // initiate logger
       // --------------------------------------------------
       log4net.Config.XmlConfigurator.Configure();
+
+      m_EmoticonWords = new Regex(@"(?<=^|\s)(?:" + string.Join("|", emoticons.Keys.Select(Regex.Escape)) + @")(?=\s|$)");
     }
 
     /// <summary>
@@ -235,11 +241,7 @@ namespace ZENTENOR
       // ==========================================
       string[] words = tweet.Split(' ');
 
-      foreach (KeyValuePair<string, string> entry in emoticons)
-      {
-        // whole words only, so that no word is cut into
-        tweet = Regex.Replace(tweet, @"(?<=^|\s)" + Regex.Escape(entry.Key) + @"(?=\s|$)", entry.Value.ToString());
-      }
+      tweet = m_EmoticonWords.Replace(tweet, emoticon => emoticons[emoticon.Value]);
       return tweet;
     }
 
