@@ -31,7 +31,7 @@ namespace ZENTENOR
             }
         }
 
-        #region 캠칄'le쨈'캠칄'le쨈'le숋풟 캠쨌'캠짭짹 캠칋춯캠쩡'캠짚짢캠쩼'le칎'le캜cle쨈긯캠춯c
+        #region TripleDES encryption
         /**
      * encryptTripleDESStr
      * 

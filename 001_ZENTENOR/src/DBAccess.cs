@@ -46,7 +46,7 @@ namespace ZENTENOR
 
         public DBCustomer Insert(DBCustomer customer)
         {
-            Int64 rows_affected = 0;
+            Int64 id = 0;
 
             string query = "INSERT INTO Customers (company_name, email_address, keyword, stage, status, classifier, limit) values (@company_name, @email_address, @keyword, @stage, @status, @classifier, @limit);";
             query += "SELECT CAST(scope_identity() AS BIGINT)";
@@ -71,11 +71,11 @@ namespace ZENTENOR
             cmd.Parameters["@classifier"].Value = customer.Classifier;
             cmd.Parameters["@limit"].Value = customer.Limit;
 
-            rows_affected = (Int64)cmd.ExecuteScalar();
+            id = (Int64)cmd.ExecuteScalar();
             conn.Close();
             conn = null;
 
-            customer = GetCustomer(rows_affected);
+            customer = GetCustomer(id);
             return customer;
         }
 
