@@ -173,7 +173,6 @@ namespace ZENTENOR
             Hashtable al = this.m_DBA.GetCustomers(Status.New, Status.Processing);
             logger.Info(String.Format("{0} new or open customer registrations found.", al.Count));
 
-            long customerID;
             DBCustomer aCustomer;
             long currentNum;
 
@@ -181,8 +180,7 @@ namespace ZENTENOR
 
             foreach (long key in al.Keys)
             {
-                customerID = key;
-                aCustomer = al[customerID] as DBCustomer;
+                aCustomer = al[key] as DBCustomer;
 
                 if (aCustomer.Status == Status.New)
                     aCustomer.Stage = Stage.Streaming;
