@@ -58,7 +58,7 @@ namespace ZENTENOR
 
             logger.Info("Twitter API successfully initialized!");
 
-            // # 2: Init database connection
+            // Init database connection
             this.m_DBA = DBAccess.Instance;
             this.m_DBA.Init(m_Cfg.Database);
 
