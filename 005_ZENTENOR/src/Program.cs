@@ -26,7 +26,7 @@ namespace ZENTENOR
             TweetTokenizer tokenizer = TweetTokenizer.Instance;
             tokenizer.Init(config);
 
-            Classification.SimpleClassifier sClassifier = Classification.SimpleClassifier.Instance;
+            SimpleClassifier sClassifier = SimpleClassifier.Instance;
             sClassifier.Init(config);
 
             NaiveBayesClassifier nbClassifier = NaiveBayesClassifier.Instance;
@@ -152,7 +152,7 @@ namespace ZENTENOR
                     }
                     catch (Exception e)
                     {
-                        LogError(String.Format("Error while creating reporting aggregating final results! Processing will continue.\nError: {0}\nStacktrace:{1}", e.Message, e.StackTrace)); ;
+                        LogError(String.Format("Error while creating reporting aggregating final results! Processing will continue.\nError: {0}\nStacktrace:{1}", e.Message, e.StackTrace));
                     }
                 }
             }
