@@ -48,13 +48,12 @@ namespace ZENTENOR
             string xslt_html = string.Empty;
             string temp_file = Path.GetTempPath() + Guid.NewGuid();
             string xslt_data = String.Format("{0}.xml", temp_file); 
-            string xslt_style = xslt_report;
             string xslt_result = String.Format("{0}.html", temp_file);
             
             m_DBA.GetXmlData(c, xslt_data);
 
             XslCompiledTransform myXslTrans = new XslCompiledTransform(true);
-            myXslTrans.Load(xslt_style);
+            myXslTrans.Load(xslt_report);
             myXslTrans.Transform(xslt_data, xslt_result);
             
             #region html reading
@@ -64,8 +63,8 @@ namespace ZENTENOR
             #endregion
 
             #region report saving
-            byte[] pdf_bytes = File.ReadAllBytes(xslt_result);
-            m_DBA.SaveReport(c, pdf_bytes);
+            byte[] html_bytes = File.ReadAllBytes(xslt_result);
+            m_DBA.SaveReport(c, html_bytes);
             #endregion
 
             File.Delete(xslt_data);
