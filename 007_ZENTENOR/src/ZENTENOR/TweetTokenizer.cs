@@ -237,10 +237,6 @@ namespace ZENTENOR
     /// <returns></returns>
     public string ReplaceEmoticons(string tweet)
     {
-      // extract all words from the tweet
-      // ==========================================
-      string[] words = tweet.Split(' ');
-
       tweet = m_EmoticonWords.Replace(tweet, emoticon => emoticons[emoticon.Value]);
       return tweet;
     }
@@ -258,7 +254,7 @@ namespace ZENTENOR
       for (int i = 0; i < words.Length; i++)
       {
         foreach (string sp in stopWordList)
-          if (words[i].ToLower().ToString().CompareTo(sp) == 0)
+          if (words[i].ToLower().CompareTo(sp) == 0)
           {
             words[i] = "";
           }
