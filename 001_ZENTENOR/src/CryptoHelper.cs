@@ -113,9 +113,9 @@ namespace ZENTENOR
             {
                 using (CryptoStream stream = new CryptoStream(buffer, transform, CryptoStreamMode.Read))
                 {
-                    using (StreamReader writer = new StreamReader(stream, Encoding.Unicode))
+                    using (StreamReader reader = new StreamReader(stream, Encoding.Unicode))
                     {
-                        return writer.ReadToEnd();
+                        return reader.ReadToEnd();
                     }
                 }
             }
