@@ -170,17 +170,17 @@ namespace ZENTENOR
         private void DoSentimentAnalysis()
         {
             logger.Info("Checking database for new registrations...");
-            Hashtable al = this.m_DBA.GetCustomers(Status.New, Status.Processing);
-            logger.Info(String.Format("{0} new or open customer registrations found.", al.Count));
+            Hashtable customers = this.m_DBA.GetCustomers(Status.New, Status.Processing);
+            logger.Info(String.Format("{0} new or open customer registrations found.", customers.Count));
 
             DBCustomer aCustomer;
             long currentNum;
 
             // ReSharper disable LoopCanBeConvertedToQuery
 
-            foreach (long key in al.Keys)
+            foreach (long key in customers.Keys)
             {
-                aCustomer = al[key] as DBCustomer;
+                aCustomer = customers[key] as DBCustomer;
 
                 if (aCustomer.Status == Status.New)
                     aCustomer.Stage = Stage.Streaming;
